@@ -880,6 +880,7 @@ namespace OperationsUpdates
                         {
                             if (sessionUpdate.status == Convert.ToString((int)Status.Done))
                             {
+                                dtUpdateTimestamp = new DateTime(2008, 1, 1);
                                 try
                                 {
                                     if (sessionUpdate.UpdateDate != "")
@@ -889,9 +890,9 @@ namespace OperationsUpdates
                                 {
                                     GFILoggingUtils.GFILog.LogError("Exception caught on parsing {1} date's {2} : {0}", ex.Message, sessionUpdate.name, sessionUpdate.UpdateDate);
                                 }
-                                // dtUpdateTimestamp is not reset per update, so an update with an
-                                // empty or bad date reuses the previous update's timestamp. Only
-                                // names starting with the patches resource string count.
+                                // An empty or bad date falls back to 1 Jan 2008, so that update
+                                // never counts. Only names starting with the patches resource
+                                // string count.
                                 if (sessionUpdate.name.StartsWith(Resources.IDS_MsPatches) && latestPatchesUpdated < dtUpdateTimestamp)
                                 {
                                     latestPatchesUpdated = dtUpdateTimestamp;
