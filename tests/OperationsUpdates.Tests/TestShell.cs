@@ -72,6 +72,16 @@ namespace OperationsUpdates.Tests
             }
         }
 
+        /// <summary>What the proxy tool stand-in recorded of its start by the action: it also serves as a link target.</summary>
+        public static string ProxyToolLog(Action action)
+        {
+            File.Delete("proxychecks.log");
+            action();
+            for (int i = 0; i < 50 && !File.Exists("proxychecks.log"); i++)
+                System.Threading.Thread.Sleep(100);
+            return File.ReadAllText("proxychecks.log").Trim();
+        }
+
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);

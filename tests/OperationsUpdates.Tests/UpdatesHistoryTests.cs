@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 
 using CRMIMODULELib;
@@ -147,11 +146,7 @@ namespace OperationsUpdates.Tests
         {
             using (TestShell shell = new TestShell(""))
             {
-                File.Delete("proxychecks.log");
-                shell.Request("select", "EditProxySettings");
-                for (int i = 0; i < 50 && !File.Exists("proxychecks.log"); i++)
-                    Thread.Sleep(100);
-                Assert.Equal("proxychecks started with: 10", File.ReadAllText("proxychecks.log").Trim());
+                Assert.Equal("proxychecks started with: 10", TestShell.ProxyToolLog(() => shell.Request("select", "EditProxySettings")));
             }
         }
 
