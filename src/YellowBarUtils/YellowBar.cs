@@ -110,9 +110,9 @@ namespace YellowBarUtils
             try
             {
                 // The checks run in this order and stop at the first one that returns true, so
-                // earlier ones take precedence. ShowNagwareInBar always returns false, so it never
-                // stops the chain. The freeware nag is tried only when nothing else claimed the
-                // tick.
+                // earlier ones take precedence. ShowNagwareInBar returns true when it sends the
+                // licence request, so the rest wait for the answer, which runs them. The freeware
+                // nag is tried only when nothing else claimed the tick.
                 if (!(ShowNagwareInBar() || ShowUpdateKeyWarningsInBar() || ShowAttendantWarningsInBar() || ShowProxyWarningsInBar() || ShowScheduledUpdatesWarningsInBar() || ShowNewBuildsInfoInBar() || ShowNewPatchesInfoInBar() || ShowAntivirusInfoInBar() || ShowDebugEnabledInfoInBar()))
                 {
                     ShowFreewareNagInfoInBar();
@@ -429,6 +429,7 @@ namespace YellowBarUtils
                 string sParam = @"<module name=""{0}"" ID=""1""><call caller=""{0}"" module=""{1}"" run_in_background=""0"" method=""{2}"" broadcast=""0""></call></module>";
                 sParam = string.Format(sParam, "idOperationsUpdates", "LNSSLicense", "GetData");
                 Framework.SendRequest("idOperationsUpdates", "LNSSLicense", "NOT_USED", false, sParam);
+                result = true;
             }
             catch (System.Exception ex)
             {

@@ -105,6 +105,7 @@ namespace OperationsUpdates.Tests
         public void HideBottomNoteBar()
         {
             NoteShown = false;
+            NoteText = "";
         }
 
         public void GetBottomNoteBarInfo(out bool shown, out string text, out BottomNoteType type)

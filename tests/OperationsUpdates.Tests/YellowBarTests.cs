@@ -29,7 +29,8 @@ namespace OperationsUpdates.Tests
         static readonly string Product = BrandingLsapi.LoadBrandingString(BrandingLsapi.BrandingConstants.PRODUCT_NAME);
         static readonly string NameShort = BrandingLsapi.LoadBrandingString(BrandingLsapi.BrandingConstants.NAME_SHORT);
 
-        /// <summary>The shell sends the page "ShowUpdatesBar", as after start; the build check is done already.</summary>
+        /// <summary>The shell sends the page "ShowUpdatesBar", as after start, and the licence module answers with no nag;
+        /// the build check is done already.</summary>
         static TestShell Start(string settings, string sessions = "", int debug = 0)
         {
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(DebugKey))
@@ -39,6 +40,7 @@ namespace OperationsUpdates.Tests
             YellowBar.licenseRequestPending = false;
             YellowBar.newBuildCheckState = YellowBar.CheckForNewBuildsState.NoNewerBuilds;
             shell.Request("ShowUpdatesBar");
+            Licence(shell, 0);
             return shell;
         }
 
@@ -46,6 +48,13 @@ namespace OperationsUpdates.Tests
         static void Licence(TestShell shell, int code)
         {
             shell.Request("from framework", "<module><call method=\"UpdateYellowBar\"><params><param value=\"" + code + "\"/></params></call></module>");
+        }
+
+        /// <summary>A ringer tick: the bar asks the licence module, whose answer runs the other checks.</summary>
+        static void Tick(TestShell shell, int code = 0)
+        {
+            YellowBar.Update();
+            Licence(shell, code);
         }
 
         static void Click(TestShell shell)
@@ -125,14 +134,13 @@ namespace OperationsUpdates.Tests
         {
             using (TestShell shell = Start(Settings(more: "<Internal FreewareKBLink=\"" + Tool + "\" />")))
             {
-                Licence(shell, 300);
+                Tick(shell, 300);
                 Assert.Equal(string.Format(Resources.IDS_Bar_Nag_Freeware, NameShort), shell.NoteText);
                 Assert.Equal(BottomNoteType.btnInfo, shell.NoteType);
                 Assert.Equal("proxychecks started with:", TestShell.ProxyToolLog(() => Click(shell)));
                 Assert.False(shell.NoteShown);
 
-                Licence(shell, 300);
-                YellowBar.Update();
+                Tick(shell, 300);
                 Assert.False(shell.NoteShown);
             }
         }
@@ -159,7 +167,7 @@ namespace OperationsUpdates.Tests
                 Assert.Equal("proxychecks started with:", TestShell.ProxyToolLog(() => Click(shell)));
                 // Within 30 minutes a new blacklisting waits.
                 new GeneralConfig().KeyAction = "S05A";
-                YellowBar.Update();
+                Tick(shell);
                 Assert.False(shell.NoteShown);
                 Assert.Equal("S05A", new GeneralConfig().KeyAction);
             }
@@ -206,7 +214,7 @@ namespace OperationsUpdates.Tests
 
                 // With the error reset the shown warning withdraws itself.
                 shell.ShowBottomNoteBar(Resources.IDS_Bar_Proxy, BottomNoteType.btnWarning, null);
-                YellowBar.Update();
+                Tick(shell);
                 Assert.False(shell.NoteShown);
             }
         }
@@ -232,10 +240,10 @@ namespace OperationsUpdates.Tests
             using (TestShell shell = Start(Settings(more: "<Internal AutocheckUrl=\"" + Path.GetDirectoryName(Tool) + "\" KitName=\"proxychecks.exe\" />")))
             {
                 YellowBar.newBuildCheckState = YellowBar.CheckForNewBuildsState.NotChecked;
-                YellowBar.Update();
+                Tick(shell);
                 for (int i = 0; i < 50 && YellowBar.newBuildCheckState == YellowBar.CheckForNewBuildsState.Checking; i++)
                     Thread.Sleep(100);
-                YellowBar.Update();
+                Tick(shell);
                 Assert.Equal(Resources.IDS_Bar_NewBuild, shell.NoteText);
                 Assert.Equal(YellowBar.CheckForNewBuildsState.ShownInBar, YellowBar.newBuildCheckState);
                 Assert.Equal("proxychecks started with:", TestShell.ProxyToolLog(() => Click(shell)));
@@ -271,7 +279,7 @@ namespace OperationsUpdates.Tests
 
                 // Once stamped, a shown notice withdraws itself.
                 shell.ShowBottomNoteBar(Resources.IDS_Bar_NewPatches, BottomNoteType.btnInfo, null);
-                YellowBar.Update();
+                Tick(shell);
                 Assert.False(shell.NoteShown);
             }
         }
@@ -295,14 +303,14 @@ namespace OperationsUpdates.Tests
                 Assert.False(shell.NoteShown);
 
                 YellowBar.lastBarTimes[(int)BarIndices.Antivirus] = DateTime.Now.AddDays(-359);
-                YellowBar.Update();
+                Tick(shell);
                 Assert.False(shell.NoteShown);
                 YellowBar.lastBarTimes[(int)BarIndices.Antivirus] = DateTime.Now.AddDays(-360);
-                YellowBar.Update();
+                Tick(shell);
                 Assert.True(shell.NoteShown);
 
                 File.WriteAllText(ConfigSection.SettingsPath, "<settings>" + Settings() + "</settings>");
-                YellowBar.Update();
+                Tick(shell);
                 Assert.False(shell.NoteShown);
             }
         }
@@ -318,7 +326,7 @@ namespace OperationsUpdates.Tests
                     Assert.Equal(0, key.GetValue("Debug"));
 
                 shell.ShowBottomNoteBar(Resources.IDS_Bar_Debug, BottomNoteType.btnInfo, null);
-                YellowBar.Update();
+                Tick(shell);
                 Assert.False(shell.NoteShown);
             }
         }
@@ -329,12 +337,12 @@ namespace OperationsUpdates.Tests
             using (TestShell shell = Start(Settings(antivirus: "1")))
             {
                 new GeneralConfig().ConnectionErrors = "1";
-                YellowBar.Update();
+                Tick(shell);
                 Assert.Equal(Resources.IDS_Bar_Proxy, shell.NoteText);
 
                 Licence(shell, 1005);
                 new GeneralConfig().ConnectionErrors = "1";
-                YellowBar.Update();
+                Tick(shell, 1005);
                 Assert.Equal(Resources.IDS_Bar_Nag_NoLic, shell.NoteText);
                 Assert.Equal("1", new GeneralConfig().ConnectionErrors);
             }
