@@ -35,13 +35,20 @@ namespace OperationsUpdates.Tests
         public TestShell(string sessions, string settings = "")
         {
             Directory.CreateDirectory(HistoryFolder);
-            if (sessions == null)
-                File.Delete(HistoryPath);
-            else
-                File.WriteAllText(HistoryPath, "<UpdatesHistoryLog>" + sessions + "</UpdatesHistoryLog>");
-            File.WriteAllText(CRMIMODULELib.ConfigSection.SettingsPath, "<settings>" + settings + "</settings>");
+            WriteHistory(sessions);
+            WriteSettings(settings);
             Page = new UpdatesHistory();
             Page.Framework = this;
+        }
+
+        public static void WriteHistory(string sessions)
+        {
+            File.WriteAllText(HistoryPath, "<UpdatesHistoryLog>" + sessions + "</UpdatesHistoryLog>");
+        }
+
+        public static void WriteSettings(string settings)
+        {
+            File.WriteAllText(CRMIMODULELib.ConfigSection.SettingsPath, "<settings>" + settings + "</settings>");
         }
 
         public static string Session(string type, string status, string performed, string updates = "")

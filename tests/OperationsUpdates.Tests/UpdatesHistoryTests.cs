@@ -85,7 +85,7 @@ namespace OperationsUpdates.Tests
                 Assert.Contains("There is no update history to load", log);
                 Assert.False(TestShell.Field<LinkLabel>(shell.Page, "actionExpandAll").Enabled);
 
-                File.WriteAllText(TestShell.HistoryPath, "<UpdatesHistoryLog>" + TestShell.Session("1", "4", "02/12/2026 10:00:00") + "</UpdatesHistoryLog>");
+                TestShell.WriteHistory(TestShell.Session("1", "4", "02/12/2026 10:00:00"));
                 shell.Request("Refresh");
                 Assert.Equal(string.Format(Resources.IDS_SessionFailed, Resources.IDS_SessionType_Scheduled, "02/12/2026 10:00:00"), Tree(shell).Nodes[0].Text);
             }
@@ -185,11 +185,11 @@ namespace OperationsUpdates.Tests
                 // Two scheduled or automatic failures today: the manual one and yesterday's do not count.
                 Assert.Equal(false, shell.Request("CheckForUpdatesErros"));
 
-                File.WriteAllText(TestShell.HistoryPath, "<UpdatesHistoryLog>" + sessions + TestShell.Session("2", "4", "31/31/2026 10:00:00") + "</UpdatesHistoryLog>");
+                TestShell.WriteHistory(sessions + TestShell.Session("2", "4", "31/31/2026 10:00:00"));
                 string log = TestShell.LogOf(() => Assert.Equal(false, shell.Request("CheckForUpdatesErros")));
                 Assert.Contains("31/31/2026 10:00:00", log);
 
-                File.WriteAllText(TestShell.HistoryPath, "<UpdatesHistoryLog>" + sessions + TestShell.Session("2", "4", today) + "</UpdatesHistoryLog>");
+                TestShell.WriteHistory(sessions + TestShell.Session("2", "4", today));
                 Assert.Equal(true, shell.Request("CheckForUpdatesErros"));
                 shell.Request("UpdateCheckForUpdatesErros");
                 Assert.NotEmpty(UpdatesHistoryLog.Load(TestShell.HistoryPath).last_checked);
@@ -209,7 +209,7 @@ namespace OperationsUpdates.Tests
                 // Only the done patch of 01/12 counts: other names, other statuses and a bad date do not.
                 Assert.Equal(false, shell.Request("CheckForNewPatches"));
 
-                File.WriteAllText(ConfigSection.SettingsPath, "<settings />");
+                TestShell.WriteSettings("");
                 Assert.Equal(true, shell.Request("CheckForNewPatches"));
                 shell.Request("UpdateCheckForNewPatchesTimestamp");
                 Assert.NotEmpty(new UpdatesConfig().GetProperty("NewPatchesCheck"));

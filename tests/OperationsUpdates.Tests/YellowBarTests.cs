@@ -309,7 +309,7 @@ namespace OperationsUpdates.Tests
                 Tick(shell);
                 Assert.True(shell.NoteShown);
 
-                File.WriteAllText(ConfigSection.SettingsPath, "<settings>" + Settings() + "</settings>");
+                TestShell.WriteSettings(Settings());
                 Tick(shell);
                 Assert.False(shell.NoteShown);
             }
