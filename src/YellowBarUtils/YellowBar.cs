@@ -185,6 +185,10 @@ namespace YellowBarUtils
                 {
                     return BarPriorities.Updates;
                 }
+                else if (currBarContents == OperationsUpdates.Properties.Resources.IDS_Bar_NewBuild)
+                {
+                    return BarPriorities.NewBuild;
+                }
                 else if (currBarContents == OperationsUpdates.Properties.Resources.IDS_Bar_NewPatches)
                 {
                     return BarPriorities.NewPatches;
@@ -579,10 +583,11 @@ namespace YellowBarUtils
                 }
                 else
                 {
+                    CheckForNewBuildsState previousState = newBuildCheckState;
                     InterpretCheckForNewBuildsResponse();
-                    // Returns true whenever a build notice has been shown this session. This stops
-                    // later checks in Update even after the notice is gone.
-                    result = (newBuildCheckState == CheckForNewBuildsState.ShownInBar);
+                    // Returns true only on the tick that shows the build notice, so the later
+                    // checks in Update run again on the next ticks.
+                    result = (previousState != CheckForNewBuildsState.ShownInBar && newBuildCheckState == CheckForNewBuildsState.ShownInBar);
                 }
             }
             catch (System.Exception ex)
@@ -713,12 +718,12 @@ namespace YellowBarUtils
                 RegistryKey regkey = key.OpenSubKey(sAgentDebugKey);
                 long lDebugLogFile = -1;                            
                 object oValue = regkey.GetValue("Debug");
+                key.Close();
+                regkey.Close();
                 string sValue = oValue.ToString();
                 // A value that does not parse leaves 0, which counts as debug off. A missing key
                 // or value throws and is logged, leaving the bar as it was.
                 long.TryParse(sValue, out lDebugLogFile);
-                key.Close();
-                regkey.Close();
                 // Any non-zero number, including negatives, counts as debug logging on.
                 if (lDebugLogFile != 0)
                 {

@@ -237,7 +237,8 @@ namespace OperationsUpdates.Tests
         public void ANewerPublishedBuildIsShownAndOpensTheKit()
         {
             File.WriteAllText("builds.txt", "installed 10 published 11");
-            using (TestShell shell = Start(Settings(more: "<Internal AutocheckUrl=\"" + Path.GetDirectoryName(Tool) + "\" KitName=\"proxychecks.exe\" />")))
+            string kit = "<Internal AutocheckUrl=\"" + Path.GetDirectoryName(Tool) + "\" KitName=\"proxychecks.exe\" />";
+            using (TestShell shell = Start(Settings(more: kit)))
             {
                 YellowBar.newBuildCheckState = YellowBar.CheckForNewBuildsState.NotChecked;
                 Tick(shell);
@@ -246,8 +247,14 @@ namespace OperationsUpdates.Tests
                 Tick(shell);
                 Assert.Equal(Resources.IDS_Bar_NewBuild, shell.NoteText);
                 Assert.Equal(YellowBar.CheckForNewBuildsState.ShownInBar, YellowBar.newBuildCheckState);
+                // A lower notice waits while it is up, and shows once it is gone.
+                TestShell.WriteSettings(Settings(antivirus: "1", more: kit));
+                Tick(shell);
+                Assert.Equal(Resources.IDS_Bar_NewBuild, shell.NoteText);
                 Assert.Equal("proxychecks started with:", TestShell.ProxyToolLog(() => Click(shell)));
                 Assert.False(shell.NoteShown);
+                Tick(shell);
+                Assert.Equal(string.Format(Resources.IDS_Bar_Antivirus, NameShort), shell.NoteText);
             }
 
             // Switched off, the check never starts.
