@@ -304,7 +304,7 @@ namespace YellowBarUtils
                         GFILog.LogInfo("INWR - CurrBar {0}", (int)currBarPrio);
                         // No licence nag applies now. Only a notice ranked at or above NagEvalDays
                         // is hidden, so lower-ranked notices stay up.
-                        if ((int)currBarPrio >= (int)BarPriorities.NagEvalDays)
+                        if (currBarPrio >= BarPriorities.NagEvalDays)
                         {
                             Framework.HideBottomNoteBar();
                         }
@@ -340,7 +340,7 @@ namespace YellowBarUtils
                 GFILog.LogInfo("ICFNBR - Curr Priority: {0}. NewBuild Priority: {1}", GetCurrentBarPriority(), BarPriorities.NewBuild);
                 // The notice waits until the bar holds nothing of higher priority. It is retried
                 // on later ticks through ShowNewBuildsInfoInBar.
-                if ((int)GetCurrentBarPriority() < (int)BarPriorities.NewBuild)
+                if (GetCurrentBarPriority() < BarPriorities.NewBuild)
                 {
                     GFILog.LogInfo("ICFNBR - Show new builds bar");
                     newBuildCheckState = CheckForNewBuildsState.ShownInBar;
@@ -452,7 +452,7 @@ namespace YellowBarUtils
                 Process[] worker = Process.GetProcessesByName("lnssatt");
                 if (worker.Length == 0)
                 {
-                    if ((int)GetCurrentBarPriority() < (int)BarPriorities.Attendant)
+                    if (GetCurrentBarPriority() < BarPriorities.Attendant)
                     {
                         if ((DateTime.Now - lastBarTimes[(int)BarIndices.Attendant]).TotalMinutes >= 30)
                         {
@@ -506,7 +506,7 @@ namespace YellowBarUtils
                 // Any value other than "0" means a connection error was recorded.
                 if (genConf.ConnectionErrors != "0")
                 {
-                    if ((int)GetCurrentBarPriority() < (int)BarPriorities.Proxy)
+                    if (GetCurrentBarPriority() < BarPriorities.Proxy)
                     {
                         if ((DateTime.Now - lastBarTimes[(int)BarIndices.Proxy]).TotalMinutes >= 30)
                         {
@@ -542,7 +542,7 @@ namespace YellowBarUtils
                 result = (bool)Framework.SendRequest("idOperationsUpdates", Module.idOperationsUpdates.ToString(), "CheckForUpdatesErros", false, null);
                 if (result == true)
                 {
-                    if ((int)GetCurrentBarPriority() < (int)BarPriorities.Updates)
+                    if (GetCurrentBarPriority() < BarPriorities.Updates)
                     {
                         if ((DateTime.Now - lastBarTimes[(int)BarIndices.SchedUpdates]).TotalMinutes >= 30)
                         {
@@ -648,7 +648,7 @@ namespace YellowBarUtils
 
                 if (result == true)
                 {
-                    if ((int)GetCurrentBarPriority() < (int)BarPriorities.NewPatches)
+                    if (GetCurrentBarPriority() < BarPriorities.NewPatches)
                     {
                         if ((DateTime.Now - lastBarTimes[(int)BarIndices.NewPatches]).TotalMinutes >= 30)
                         {
@@ -680,7 +680,7 @@ namespace YellowBarUtils
                 // withdraws a visible antivirus notice.
                 if (genConf.ShowAntivirusWarningAtStartup != "0")
                 {
-                    if ((int)GetCurrentBarPriority() < (int)BarPriorities.Antivirus)
+                    if (GetCurrentBarPriority() < BarPriorities.Antivirus)
                     {
                         // Roughly once a year rather than every 30 minutes, since this is advice,
                         // not an error.
@@ -727,7 +727,7 @@ namespace YellowBarUtils
                 // Any non-zero number, including negatives, counts as debug logging on.
                 if (lDebugLogFile != 0)
                 {
-                    if ((int)GetCurrentBarPriority() < (int)BarPriorities.Debug)
+                    if (GetCurrentBarPriority() < BarPriorities.Debug)
                     {
                         if ((DateTime.Now - lastBarTimes[(int)BarIndices.Debug]).TotalMinutes >= 30)
                         {
@@ -759,7 +759,7 @@ namespace YellowBarUtils
                 // InterpretNagWareResponse never resets it.
                 if (freewareState == FreewareNagState.ShowFreeware)
                 {
-                    if ((int)GetCurrentBarPriority() < (int)BarPriorities.NagFreeware)
+                    if (GetCurrentBarPriority() < BarPriorities.NagFreeware)
                     {
                         freewareState = FreewareNagState.Consumed;
                         EventHandler del = new EventHandler(Freeware_Click);
@@ -847,7 +847,7 @@ namespace YellowBarUtils
                 {
                     // The user has a valid URL that needs to be informed about. Let's check if we can show it
                     // The balloon is showing any other priority event then the one we want to display, bad news, don't shown the message
-                    if ((int)GetCurrentBarPriority() < (int)barPriority)
+                    if (GetCurrentBarPriority() < barPriority)
                     {
                         if ((DateTime.Now - lastBarTimes[(int)BarIndices.Debug]).TotalMinutes >= 30)
                         {
@@ -867,7 +867,7 @@ namespace YellowBarUtils
                 {
                     currentPriority = GetCurrentBarPriority();
                     // we are speaking about a blacklisted message, so we should hide the bar if someone tried to take over it and our messagege is still on
-                    if ((int)currentPriority >= (int)BarPriorities.BlackListedInvalid && (int)currentPriority <= (int)BarPriorities.BlackListedBlock)
+                    if (currentPriority >= BarPriorities.BlackListedInvalid && currentPriority <= BarPriorities.BlackListedBlock)
                     {
                         Framework.HideBottomNoteBar();
                     }
@@ -1029,10 +1029,9 @@ namespace YellowBarUtils
             try
             {
                 Framework.HideBottomNoteBar();        
-                string urlValue = blackListedURL;
 
                 Process myProcess = new Process();
-                myProcess.StartInfo.FileName = urlValue;
+                myProcess.StartInfo.FileName = blackListedURL;
                 myProcess.StartInfo.UseShellExecute = true;
                 myProcess.Start();
             }
@@ -1138,9 +1137,8 @@ namespace YellowBarUtils
                 sAgentDebugKey += @"Config\";
                 RegistryKey key = Registry.LocalMachine;
                 RegistryKey regkey = key.OpenSubKey(sAgentDebugKey, true);
-                // A boxed int is stored as a DWORD 0, which the check reads as debug off.
-                object oValue = 0;
-                regkey.SetValue("Debug", oValue);
+                // An int is stored as a DWORD 0, which the check reads as debug off.
+                regkey.SetValue("Debug", 0);
                 key.Close();
                 regkey.Close();
             }
