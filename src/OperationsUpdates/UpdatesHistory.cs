@@ -506,7 +506,7 @@ namespace OperationsUpdates
 			return null;
 		}
 
-		// p-4ccfec - manage status bar navigation
+		// manage status bar navigation
 		public override void OnSelect()
 		{
 			// if the status bar is in the relic state we remove it 
@@ -635,16 +635,16 @@ namespace OperationsUpdates
 							}
 
 							//update details nodes
-							TreeNode ndeTemp = ndeUpdate.Nodes.Add( "", string.Format( Resources.IDS_StatusDetails, sessionUpdate.StatusDetails ), 5, 5);
+							ndeUpdate.Nodes.Add( "", string.Format( Resources.IDS_StatusDetails, sessionUpdate.StatusDetails ), 5, 5);
 							if (sessionUpdate.UpdateFileName != null && sessionUpdate.UpdateFileName != "")
-								ndeTemp = ndeUpdate.Nodes.Add( "", string.Format( Resources.IDS_Filename, sessionUpdate.UpdateFileName ), 6, 6);
+								ndeUpdate.Nodes.Add( "", string.Format( Resources.IDS_Filename, sessionUpdate.UpdateFileName ), 6, 6);
 							// A version of "0" is treated as no version.
 							if (sessionUpdate.UpdateVersion != null && sessionUpdate.UpdateVersion != "" && sessionUpdate.UpdateVersion != "0")
-								ndeTemp = ndeUpdate.Nodes.Add( "", string.Format( Resources.IDS_Version, sessionUpdate.UpdateVersion ), 7, 7);
+								ndeUpdate.Nodes.Add( "", string.Format( Resources.IDS_Version, sessionUpdate.UpdateVersion ), 7, 7);
 							if (sessionUpdate.UpdateDate != null && sessionUpdate.UpdateDate != "")
-								ndeTemp = ndeUpdate.Nodes.Add( "",  string.Format( Resources.IDS_Timestamp, sessionUpdate.UpdateDate ), 8, 8);
+								ndeUpdate.Nodes.Add( "",  string.Format( Resources.IDS_Timestamp, sessionUpdate.UpdateDate ), 8, 8);
 							if (sessionUpdate.UpdateDescription != null && sessionUpdate.UpdateDescription != "")
-								ndeTemp = ndeUpdate.Nodes.Add( "", string.Format( Resources.IDS_Description, sessionUpdate.UpdateDescription ), 9, 9);
+								ndeUpdate.Nodes.Add( "", string.Format( Resources.IDS_Description, sessionUpdate.UpdateDescription ), 9, 9);
 						}
 					}
                 }
@@ -966,8 +966,8 @@ namespace OperationsUpdates
 
         private void UpdatesHistory_Load(object sender, EventArgs e)
         {
-            // Branding string 4 fills the placeholder in the header description.
-            pageHeaderUpdates.Description = string.Format( Resources.IDS_PageHeaderDescription , LsapiDotnet.BrandingLsapi.LoadBrandingString( 4 ));
+            // The product name fills the placeholder in the header description.
+            pageHeaderUpdates.Description = string.Format( Resources.IDS_PageHeaderDescription , LsapiDotnet.BrandingLsapi.LoadBrandingString( LsapiDotnet.BrandingLsapi.BrandingConstants.PRODUCT_NAME ));
 
             LoadHistory();
             UpdateActionsState();
